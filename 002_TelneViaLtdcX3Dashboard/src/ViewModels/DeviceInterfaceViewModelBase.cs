@@ -65,10 +65,10 @@ namespace TelneVia.LtdcX3Dashboard.ViewModels
                 // thread.
                 if (SetProperty(ref deviceInterface, value))
                 {
-                    // AverageResetCommand and ReinitializeChipCommand are not raised here; their
-                    // guards never read IsMeasuring.
+                    // ReinitializeChipCommand has no guard, so it is not raised here.
                     WriteConfigCommand.RaiseCanExecuteChangedDispatched();
                     SystemResetCommand.RaiseCanExecuteChangedDispatched();
+                    AverageResetCommand.RaiseCanExecuteChangedDispatched();
                     ReInitCommand.RaiseCanExecuteChangedDispatched();
                     StopCommand.RaiseCanExecuteChangedDispatched();
                     InitResetCommand.RaiseCanExecuteChangedDispatched();

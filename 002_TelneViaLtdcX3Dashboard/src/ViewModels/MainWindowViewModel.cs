@@ -79,6 +79,8 @@ namespace TelneVia.LtdcX3Dashboard.ViewModels
             saveConfigCommand ?? (saveConfigCommand = new DelegateCommand<string>(ExecuteSaveConfigCommand, (path) => DeviceInterface != null));
 
         private DelegateCommand clearRecentConfigsCommand;
+        public DelegateCommand ClearRecentConfigsCommand =>
+            clearRecentConfigsCommand ?? (clearRecentConfigsCommand = new DelegateCommand(FileSystemService.ClearRecentConfigurationFiles));
 
         private DelegateCommand<string> changeStoreDataFileCommand;
         public DelegateCommand<string> ChangeStoreDataFileCommand =>

@@ -2,6 +2,7 @@
 // Here the programmer leads to a SimulatedBoard instead of the hardware.
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 
 namespace TelneVia.Usb.PicoProg
 {
@@ -27,10 +28,11 @@ namespace TelneVia.Usb.PicoProg
 
         /// <summary>
         /// One frame to the chip: sends tx (an opcode and its data) and returns the rxLength bytes
-        /// that the chip answers.
+        /// that the chip answers. Like a USB frame, it takes a millisecond.
         /// </summary>
         public byte[] Transfer(byte[] tx, int rxLength)
         {
+            Thread.Sleep(1);
             lock (board)
                 return board.Exchange(tx, rxLength);
         }

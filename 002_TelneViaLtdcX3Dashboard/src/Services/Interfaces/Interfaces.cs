@@ -82,6 +82,27 @@ namespace TelneVia.LtdcX3Dashboard.Services.Interfaces
         bool Save(Ltdcx3 deviceInterface, string filePath);
     }
 
+    public interface IFileSystemService
+    {
+        /// <summary>
+        /// The .cfg files of the presets folder beside the program.
+        /// </summary>
+        IList<string> GetPresetConfigurationFiles();
+
+        /// <summary>
+        /// The recent list kept in the given folder, as one live list that the other methods
+        /// update and save.
+        /// </summary>
+        IList<string> GetRecentConfigurationFiles(string localStoragePath);
+
+        /// <summary>
+        /// Puts the path first, without duplicates, keeping at most maxCount paths.
+        /// </summary>
+        void AddRecentConfigurationFile(string path, uint maxCount);
+
+        void ClearRecentConfigurationFiles();
+    }
+
     public interface IHelpService
     {
         HelpInfo GetHelpInfo();

@@ -109,6 +109,20 @@ namespace TelneVia.LtdcX3Dashboard.ViewModels.Interfaces
         #endregion
     }
 
+    /// <summary>
+    /// View model for the results window; the window binds the device's result register.
+    /// </summary>
+    public interface IResultsWindowViewModel
+    {
+    }
+
+    /// <summary>
+    /// View model for the status register window; the window binds the device's status register.
+    /// </summary>
+    public interface IStatusRegisterWindowViewModel
+    {
+    }
+
     public interface IEulaWindowViewModel
     {
         string Title { get; }

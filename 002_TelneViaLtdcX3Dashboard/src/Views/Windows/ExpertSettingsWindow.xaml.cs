@@ -1,5 +1,4 @@
 using TelneVia.Common.Controls;
-using TelneVia.LtdcX3Dashboard.Views.Controls;
 using System;
 using System.Text;
 using System.Windows;

@@ -238,7 +238,7 @@ namespace TelneVia.LtdcX3Dashboard.Views.Windows
 
             // The min index is set above the max, so no points are drawn until the next update
             // moves maxRenderIndex.
-            ForAllSignals(signal => { if (signal != null) { signal.maxRenderIndex = 6; signal.minRenderIndex = 5; } });
+            ForAllSignals(signal => { if (signal != null) { signal.maxRenderIndex = 5; signal.minRenderIndex = 6; } });
 
             plot1.plt.AxisAuto(0.05, 0.1, false, false, true);
             plot1.Render(false, false, false, false);

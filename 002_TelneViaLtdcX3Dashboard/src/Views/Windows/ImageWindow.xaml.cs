@@ -1,5 +1,4 @@
 using TelneVia.Common.Controls;
-using TelneVia.LtdcX3Dashboard.Views.Controls;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -18,7 +17,7 @@ namespace TelneVia.LtdcX3Dashboard.Views.Windows
             Title = title;
             // Image is loaded before InitializeComponent so it is already set when the Image
             // control's binding first reads it.
-            Image = TelneVia.TelviTia.Media.Utilities.ImageUtils.getImageSourceFromResource(imageUrl, true);
+            Image = TelviTia.Media.Utilities.ImageUtils.getImageSourceFromResource(imageUrl, true);
             InitializeComponent();
 
             // The window is its own binding source, which is how the XAML reaches Image.

@@ -1,5 +1,4 @@
 using TelneVia.Common.Controls;
-using TelneVia.LtdcX3Dashboard.Views.Controls;
 using System.Windows;
 using System.Windows.Controls;
 
