@@ -1,4 +1,5 @@
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 
@@ -12,6 +13,7 @@ namespace TelviTia.Media.Utilities
         /// Loads an image that the calling program holds as a resource, for example
         /// "Images/placeholder.png". With limitToAssembly the pack URI names the caller's assembly.
         /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public static ImageSource getImageSourceFromResource(string path, bool limitToAssembly = false)
         {
             AssemblyName caller = Assembly.GetCallingAssembly().GetName();
