@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading;
+using TelviTia.Shepherd.Logging;
 
 namespace TelviTia.Data
 {
@@ -108,8 +109,16 @@ namespace TelviTia.Data
                 if (file == null || pending.Length == 0)
                     return;
 
-                File.AppendAllText(file, pending.ToString());
-                pending.Clear();
+                try
+                {
+                    File.AppendAllText(file, pending.ToString());
+                    pending.Clear();
+                }
+                catch (IOException ex)
+                {
+                    // The file may be open elsewhere; the rows stay pending for the next flush.
+                    Log.Exception(ex);
+                }
             }
         }
     }
