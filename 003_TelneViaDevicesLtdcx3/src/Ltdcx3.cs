@@ -226,7 +226,7 @@ namespace TelneVia.Devices.Ltdcx3
 
         public void StopMeasurement()
         {
-            Command(Opcode.Stop);
+            Stop();
             Logger?.Stop();
         }
 

@@ -33,11 +33,6 @@ namespace TelviTia.Data
 
         public CultureInfo Locale { get; set; } = CultureInfo.InvariantCulture;
 
-        /// <summary>
-        /// True between a Start that found a file path and the next Stop.
-        /// </summary>
-        public bool IsLogging => file != null;
-
         protected CsvLogger(int flushTime, string delimiter, string textQualifier, string newline)
         {
             this.flushTime = flushTime;
