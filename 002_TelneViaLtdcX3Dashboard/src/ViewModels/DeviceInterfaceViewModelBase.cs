@@ -181,6 +181,7 @@ namespace TelneVia.LtdcX3Dashboard.ViewModels
             PicoProgInfo = DeviceService.GetPicoProgInfo();
             // Setting DeviceInterface here also creates the commands through their getters.
             DeviceInterface = DeviceService.GetDeviceInterface();
+            IsMeasuring = DeviceService.GetIsMeasuring();
         }
 
         #endregion

@@ -9,5 +9,14 @@ namespace TelneVia.Common.Controls
 
     public class EnumFlagCheckBox : CheckBox
     {
+        // A box without content shows the name it was given, the flag it stands for.
+        protected override void OnInitialized(System.EventArgs e)
+        {
+            base.OnInitialized(e);
+            if (Content == null)
+            {
+                Content = Name;
+            }
+        }
     }
 }
