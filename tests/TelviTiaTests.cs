@@ -41,6 +41,9 @@ namespace Tests
             SettingsManager.ReRead();
             Assert.Equal("three", SettingsManager._map["alpha_key"]);
 
+            Assert.True(SettingsManager.AddSettingsFile(TempFile("alpha_key=four\nALPHA_KEY=five\n")));
+            Assert.Equal("five", SettingsManager._map["alpha_key"]);
+
             Assert.False(SettingsManager.AddSettingsFile(first + ".missing"));
         }
 

@@ -105,9 +105,8 @@ namespace TelviTia.Shepherd.Config
                     }
                     key = key.ToLower();
 
-                    // A key repeated within one file, ignoring case, makes Add throw. Nothing here
-                    // catches that, so the exception reaches the caller.
-                    map_new.Add(key, value);
+                    // A key repeated within one file, ignoring case, keeps its last value.
+                    map_new[key] = value;
                 }
             }
 
