@@ -144,6 +144,7 @@ namespace TelneVia.LtdcX3Dashboard.ViewModels
             // Detaches from the cache service so a long-lived service stops referencing this view
             // model.
             DataCacheService.DataBuffersChanged -= OnDataBuffersChanged;
+            base.Dispose();
         }
 
         #endregion

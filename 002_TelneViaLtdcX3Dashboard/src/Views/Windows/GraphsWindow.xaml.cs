@@ -57,6 +57,10 @@ namespace TelneVia.LtdcX3Dashboard.Views.Windows
         bool enableAxisChangePlot1 = true;
         bool enableAxisChangePlot2 = true;
 
+        // Kept so that a window closed for good can leave the services' events
+        EventHandler dataBuffersChanged;
+        EventHandler measurementDataUpdated;
+
         public GraphsWindow(IGraphsWindowViewModel viewModel)
         {
             InitializeComponent();
@@ -93,7 +97,7 @@ namespace TelneVia.LtdcX3Dashboard.Views.Windows
             if (ViewModel.PulseWidthDataCacheBuffers.Count > 0)
                 InitPlot(plot2);
 
-            DataCacheService.DataBuffersChanged += (s, i) =>
+            DataCacheService.DataBuffersChanged += dataBuffersChanged = (s, i) =>
             {
                 ViewModel.PlotBuffers1 = null;
                 ViewModel.PlotBuffers2 = null;
@@ -115,7 +119,7 @@ namespace TelneVia.LtdcX3Dashboard.Views.Windows
                 }
             };
 
-            DeviceInterfaceService.MeasurementDataUpdated += (s, m) =>
+            DeviceInterfaceService.MeasurementDataUpdated += measurementDataUpdated = (s, m) =>
             {
                 // A drawing pass is skipped while the previous one is still running, so
                 // measurement updates are dropped instead of queued. End must run on every path of
@@ -141,9 +145,14 @@ namespace TelneVia.LtdcX3Dashboard.Views.Windows
 
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
-            // With DisposeWindows on, the buffers are reset on close instead of on device change.
+            // With DisposeWindows on, the buffers are reset on close instead of on device change,
+            // and the window stops following the services.
             if (Settings.DisposeWindows)
+            {
                 DisposeBuffers();
+                DataCacheService.DataBuffersChanged -= dataBuffersChanged;
+                DeviceInterfaceService.MeasurementDataUpdated -= measurementDataUpdated;
+            }
         }
 
         /// <summary>
