@@ -40,46 +40,46 @@ namespace TelneVia.LtdcX3Dashboard.Services
                     // The order of adds fixes the indexes: 0 to 7 hold channel 1 series 1 to 8,
                     // and 8 to 15 hold channel 2. Consumers that pick a series by index depend on
                     // this order.
-                    hitsDataBuffers.Add(new SeriesBuffer<double>(Strings.GraphsTypeHitsC1S1, deviceInterface.ResultRegister, "CH1_TOF1", ((IDataCacheService)this).BufferSize));
-                    hitsDataBuffers.Add(new SeriesBuffer<double>(Strings.GraphsTypeHitsC1S2, deviceInterface.ResultRegister, "CH1_TOF2", ((IDataCacheService)this).BufferSize));
-                    hitsDataBuffers.Add(new SeriesBuffer<double>(Strings.GraphsTypeHitsC1S3, deviceInterface.ResultRegister, "CH1_TOF3", ((IDataCacheService)this).BufferSize));
-                    hitsDataBuffers.Add(new SeriesBuffer<double>(Strings.GraphsTypeHitsC1S4, deviceInterface.ResultRegister, "CH1_TOF4", ((IDataCacheService)this).BufferSize));
-                    hitsDataBuffers.Add(new SeriesBuffer<double>(Strings.GraphsTypeHitsC1S5, deviceInterface.ResultRegister, "CH1_TOF5", ((IDataCacheService)this).BufferSize));
-                    hitsDataBuffers.Add(new SeriesBuffer<double>(Strings.GraphsTypeHitsC1S6, deviceInterface.ResultRegister, "CH1_TOF6", ((IDataCacheService)this).BufferSize));
-                    hitsDataBuffers.Add(new SeriesBuffer<double>(Strings.GraphsTypeHitsC1S7, deviceInterface.ResultRegister, "CH1_TOF7", ((IDataCacheService)this).BufferSize));
-                    hitsDataBuffers.Add(new SeriesBuffer<double>(Strings.GraphsTypeHitsC1S8, deviceInterface.ResultRegister, "CH1_TOF8", ((IDataCacheService)this).BufferSize));
+                    hitsDataBuffers.Add(new SeriesBuffer<double>(Strings.GraphsTypeHitsC1S1, deviceInterface.ResultRegister, "CH1_TOF1", BufferSize));
+                    hitsDataBuffers.Add(new SeriesBuffer<double>(Strings.GraphsTypeHitsC1S2, deviceInterface.ResultRegister, "CH1_TOF2", BufferSize));
+                    hitsDataBuffers.Add(new SeriesBuffer<double>(Strings.GraphsTypeHitsC1S3, deviceInterface.ResultRegister, "CH1_TOF3", BufferSize));
+                    hitsDataBuffers.Add(new SeriesBuffer<double>(Strings.GraphsTypeHitsC1S4, deviceInterface.ResultRegister, "CH1_TOF4", BufferSize));
+                    hitsDataBuffers.Add(new SeriesBuffer<double>(Strings.GraphsTypeHitsC1S5, deviceInterface.ResultRegister, "CH1_TOF5", BufferSize));
+                    hitsDataBuffers.Add(new SeriesBuffer<double>(Strings.GraphsTypeHitsC1S6, deviceInterface.ResultRegister, "CH1_TOF6", BufferSize));
+                    hitsDataBuffers.Add(new SeriesBuffer<double>(Strings.GraphsTypeHitsC1S7, deviceInterface.ResultRegister, "CH1_TOF7", BufferSize));
+                    hitsDataBuffers.Add(new SeriesBuffer<double>(Strings.GraphsTypeHitsC1S8, deviceInterface.ResultRegister, "CH1_TOF8", BufferSize));
 
-                    hitsDataBuffers.Add(new SeriesBuffer<double>(Strings.GraphsTypeHitsC2S1, deviceInterface.ResultRegister, "CH2_TOF1", ((IDataCacheService)this).BufferSize));
-                    hitsDataBuffers.Add(new SeriesBuffer<double>(Strings.GraphsTypeHitsC2S2, deviceInterface.ResultRegister, "CH2_TOF2", ((IDataCacheService)this).BufferSize));
-                    hitsDataBuffers.Add(new SeriesBuffer<double>(Strings.GraphsTypeHitsC2S3, deviceInterface.ResultRegister, "CH2_TOF3", ((IDataCacheService)this).BufferSize));
-                    hitsDataBuffers.Add(new SeriesBuffer<double>(Strings.GraphsTypeHitsC2S4, deviceInterface.ResultRegister, "CH2_TOF4", ((IDataCacheService)this).BufferSize));
-                    hitsDataBuffers.Add(new SeriesBuffer<double>(Strings.GraphsTypeHitsC2S5, deviceInterface.ResultRegister, "CH2_TOF5", ((IDataCacheService)this).BufferSize));
-                    hitsDataBuffers.Add(new SeriesBuffer<double>(Strings.GraphsTypeHitsC2S6, deviceInterface.ResultRegister, "CH2_TOF6", ((IDataCacheService)this).BufferSize));
-                    hitsDataBuffers.Add(new SeriesBuffer<double>(Strings.GraphsTypeHitsC2S7, deviceInterface.ResultRegister, "CH2_TOF7", ((IDataCacheService)this).BufferSize));
-                    hitsDataBuffers.Add(new SeriesBuffer<double>(Strings.GraphsTypeHitsC2S8, deviceInterface.ResultRegister, "CH2_TOF8", ((IDataCacheService)this).BufferSize));
+                    hitsDataBuffers.Add(new SeriesBuffer<double>(Strings.GraphsTypeHitsC2S1, deviceInterface.ResultRegister, "CH2_TOF1", BufferSize));
+                    hitsDataBuffers.Add(new SeriesBuffer<double>(Strings.GraphsTypeHitsC2S2, deviceInterface.ResultRegister, "CH2_TOF2", BufferSize));
+                    hitsDataBuffers.Add(new SeriesBuffer<double>(Strings.GraphsTypeHitsC2S3, deviceInterface.ResultRegister, "CH2_TOF3", BufferSize));
+                    hitsDataBuffers.Add(new SeriesBuffer<double>(Strings.GraphsTypeHitsC2S4, deviceInterface.ResultRegister, "CH2_TOF4", BufferSize));
+                    hitsDataBuffers.Add(new SeriesBuffer<double>(Strings.GraphsTypeHitsC2S5, deviceInterface.ResultRegister, "CH2_TOF5", BufferSize));
+                    hitsDataBuffers.Add(new SeriesBuffer<double>(Strings.GraphsTypeHitsC2S6, deviceInterface.ResultRegister, "CH2_TOF6", BufferSize));
+                    hitsDataBuffers.Add(new SeriesBuffer<double>(Strings.GraphsTypeHitsC2S7, deviceInterface.ResultRegister, "CH2_TOF7", BufferSize));
+                    hitsDataBuffers.Add(new SeriesBuffer<double>(Strings.GraphsTypeHitsC2S8, deviceInterface.ResultRegister, "CH2_TOF8", BufferSize));
                 }
 
                 if (pulseWidthDataBuffers.Count == 0)
                 {
                     // This list follows the same index layout as the hits list, so index i here
                     // pairs with index i there.
-                    pulseWidthDataBuffers.Add(new SeriesBuffer<double>(Strings.GraphsTypeHitsC1S1, deviceInterface.ResultRegister, "CH1_PW1", ((IDataCacheService)this).BufferSize));
-                    pulseWidthDataBuffers.Add(new SeriesBuffer<double>(Strings.GraphsTypeHitsC1S2, deviceInterface.ResultRegister, "CH1_PW2", ((IDataCacheService)this).BufferSize));
-                    pulseWidthDataBuffers.Add(new SeriesBuffer<double>(Strings.GraphsTypeHitsC1S3, deviceInterface.ResultRegister, "CH1_PW3", ((IDataCacheService)this).BufferSize));
-                    pulseWidthDataBuffers.Add(new SeriesBuffer<double>(Strings.GraphsTypeHitsC1S4, deviceInterface.ResultRegister, "CH1_PW4", ((IDataCacheService)this).BufferSize));
-                    pulseWidthDataBuffers.Add(new SeriesBuffer<double>(Strings.GraphsTypeHitsC1S5, deviceInterface.ResultRegister, "CH1_PW5", ((IDataCacheService)this).BufferSize));
-                    pulseWidthDataBuffers.Add(new SeriesBuffer<double>(Strings.GraphsTypeHitsC1S6, deviceInterface.ResultRegister, "CH1_PW6", ((IDataCacheService)this).BufferSize));
-                    pulseWidthDataBuffers.Add(new SeriesBuffer<double>(Strings.GraphsTypeHitsC1S7, deviceInterface.ResultRegister, "CH1_PW7", ((IDataCacheService)this).BufferSize));
-                    pulseWidthDataBuffers.Add(new SeriesBuffer<double>(Strings.GraphsTypeHitsC1S8, deviceInterface.ResultRegister, "CH1_PW8", ((IDataCacheService)this).BufferSize));
+                    pulseWidthDataBuffers.Add(new SeriesBuffer<double>(Strings.GraphsTypeHitsC1S1, deviceInterface.ResultRegister, "CH1_PW1", BufferSize));
+                    pulseWidthDataBuffers.Add(new SeriesBuffer<double>(Strings.GraphsTypeHitsC1S2, deviceInterface.ResultRegister, "CH1_PW2", BufferSize));
+                    pulseWidthDataBuffers.Add(new SeriesBuffer<double>(Strings.GraphsTypeHitsC1S3, deviceInterface.ResultRegister, "CH1_PW3", BufferSize));
+                    pulseWidthDataBuffers.Add(new SeriesBuffer<double>(Strings.GraphsTypeHitsC1S4, deviceInterface.ResultRegister, "CH1_PW4", BufferSize));
+                    pulseWidthDataBuffers.Add(new SeriesBuffer<double>(Strings.GraphsTypeHitsC1S5, deviceInterface.ResultRegister, "CH1_PW5", BufferSize));
+                    pulseWidthDataBuffers.Add(new SeriesBuffer<double>(Strings.GraphsTypeHitsC1S6, deviceInterface.ResultRegister, "CH1_PW6", BufferSize));
+                    pulseWidthDataBuffers.Add(new SeriesBuffer<double>(Strings.GraphsTypeHitsC1S7, deviceInterface.ResultRegister, "CH1_PW7", BufferSize));
+                    pulseWidthDataBuffers.Add(new SeriesBuffer<double>(Strings.GraphsTypeHitsC1S8, deviceInterface.ResultRegister, "CH1_PW8", BufferSize));
 
-                    pulseWidthDataBuffers.Add(new SeriesBuffer<double>(Strings.GraphsTypeHitsC2S1, deviceInterface.ResultRegister, "CH2_PW1", ((IDataCacheService)this).BufferSize));
-                    pulseWidthDataBuffers.Add(new SeriesBuffer<double>(Strings.GraphsTypeHitsC2S2, deviceInterface.ResultRegister, "CH2_PW2", ((IDataCacheService)this).BufferSize));
-                    pulseWidthDataBuffers.Add(new SeriesBuffer<double>(Strings.GraphsTypeHitsC2S3, deviceInterface.ResultRegister, "CH2_PW3", ((IDataCacheService)this).BufferSize));
-                    pulseWidthDataBuffers.Add(new SeriesBuffer<double>(Strings.GraphsTypeHitsC2S4, deviceInterface.ResultRegister, "CH2_PW4", ((IDataCacheService)this).BufferSize));
-                    pulseWidthDataBuffers.Add(new SeriesBuffer<double>(Strings.GraphsTypeHitsC2S5, deviceInterface.ResultRegister, "CH2_PW5", ((IDataCacheService)this).BufferSize));
-                    pulseWidthDataBuffers.Add(new SeriesBuffer<double>(Strings.GraphsTypeHitsC2S6, deviceInterface.ResultRegister, "CH2_PW6", ((IDataCacheService)this).BufferSize));
-                    pulseWidthDataBuffers.Add(new SeriesBuffer<double>(Strings.GraphsTypeHitsC2S7, deviceInterface.ResultRegister, "CH2_PW7", ((IDataCacheService)this).BufferSize));
-                    pulseWidthDataBuffers.Add(new SeriesBuffer<double>(Strings.GraphsTypeHitsC2S8, deviceInterface.ResultRegister, "CH2_PW8", ((IDataCacheService)this).BufferSize));
+                    pulseWidthDataBuffers.Add(new SeriesBuffer<double>(Strings.GraphsTypeHitsC2S1, deviceInterface.ResultRegister, "CH2_PW1", BufferSize));
+                    pulseWidthDataBuffers.Add(new SeriesBuffer<double>(Strings.GraphsTypeHitsC2S2, deviceInterface.ResultRegister, "CH2_PW2", BufferSize));
+                    pulseWidthDataBuffers.Add(new SeriesBuffer<double>(Strings.GraphsTypeHitsC2S3, deviceInterface.ResultRegister, "CH2_PW3", BufferSize));
+                    pulseWidthDataBuffers.Add(new SeriesBuffer<double>(Strings.GraphsTypeHitsC2S4, deviceInterface.ResultRegister, "CH2_PW4", BufferSize));
+                    pulseWidthDataBuffers.Add(new SeriesBuffer<double>(Strings.GraphsTypeHitsC2S5, deviceInterface.ResultRegister, "CH2_PW5", BufferSize));
+                    pulseWidthDataBuffers.Add(new SeriesBuffer<double>(Strings.GraphsTypeHitsC2S6, deviceInterface.ResultRegister, "CH2_PW6", BufferSize));
+                    pulseWidthDataBuffers.Add(new SeriesBuffer<double>(Strings.GraphsTypeHitsC2S7, deviceInterface.ResultRegister, "CH2_PW7", BufferSize));
+                    pulseWidthDataBuffers.Add(new SeriesBuffer<double>(Strings.GraphsTypeHitsC2S8, deviceInterface.ResultRegister, "CH2_PW8", BufferSize));
                 }
 
                 // This is raised on every call with a device, even when both lists already existed

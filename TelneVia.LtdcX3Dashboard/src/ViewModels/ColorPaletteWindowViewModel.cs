@@ -47,8 +47,8 @@ namespace TelneVia.LtdcX3Dashboard.ViewModels
 
                         // Splits the key into palette name and a three-character variant, e.g.
                         // "Blue500" gives palette "Blue" and variant "500".
-                        string name = ((string)entry).Substring(0, ((string)entry).Length + -3);
-                        var colorVariant = new ColorVariant(((string)entry).Substring(((string)entry).Length - 3), color);
+                        string name = entryName.Substring(0, entryName.Length - 3);
+                        var colorVariant = new ColorVariant(entryName.Substring(entryName.Length - 3), color);
 
                         // Keys sharing a name become variants of one palette.
                         var existingColorPalette = colorPalettes.Where(p => p.Name == name).FirstOrDefault();

@@ -51,7 +51,7 @@ namespace TelneVia.LtdcX3Dashboard.ViewModels
         /// <summary>
         /// Every instance returns the same shared collection, so all windows list the same devices.
         /// </summary>
-        public ObservableCollection<Ltdcx3> Devices { get { return ((DeviceManager<Ltdcx3>)Ltdcx3.SharedDeviceManager).Devices; } }            
+        public ObservableCollection<Ltdcx3> Devices { get { return Ltdcx3.SharedDeviceManager.Devices; } }            
             
         public MeasurementTimerMode DefaultMeasurementTimerMode => MeasurementTimerMode.InternalHighPerformance;
 

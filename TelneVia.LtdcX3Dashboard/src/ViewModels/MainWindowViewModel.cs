@@ -289,7 +289,7 @@ namespace TelneVia.LtdcX3Dashboard.ViewModels
 
                 if (!string.IsNullOrWhiteSpace(path))
                 {
-                    ((TelviTia.Data.CsvLogger)DeviceInterface.Logger).FolderPath = path;
+                    DeviceInterface.Logger.FolderPath = path;
                     OpenStoreDataFolderCommand.RaiseCanExecuteChanged();
                 }
             }
@@ -309,7 +309,7 @@ namespace TelneVia.LtdcX3Dashboard.ViewModels
                         // Example: a run on 3 March 2024 logs to "2024_03_03_data.csv". Every run
                         // on the same day gets the same file name.
                         string datestr = DateTime.Now.ToString("yyyy_MM_dd");
-                        ((TelviTia.Data.CsvLogger)DeviceInterface.Logger).FolderPath = Path.Combine(di.FullName, datestr + "_data.csv");
+                        DeviceInterface.Logger.FolderPath = Path.Combine(di.FullName, datestr + "_data.csv");
                         OpenStoreDataFolderCommand.RaiseCanExecuteChanged();
                     }
                 }
@@ -326,7 +326,7 @@ namespace TelneVia.LtdcX3Dashboard.ViewModels
             {
                 try
                 {
-                    string path = ((TelviTia.Data.CsvLogger)DeviceInterface.Logger).FolderPath;
+                    string path = DeviceInterface.Logger.FolderPath;
                     // Opens the folder that contains the log file, since FolderPath stores the
                     // file path.
                     if (path != null && !string.IsNullOrWhiteSpace(path))

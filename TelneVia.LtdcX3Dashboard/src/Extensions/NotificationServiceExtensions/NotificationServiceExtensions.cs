@@ -14,9 +14,9 @@ namespace TelneVia.LtdcX3Dashboard.Extensions.NotificationServiceExtensions
         /// </summary>
         public static void UsbException(this INotificationService service, TelneViaUsbException usbEx, string caption = "Error")
         {
-            // Boxing the code gives its runtime enum type; '+' marks a nested type, so it becomes
-            // '.' to match the key format.
-            string typeName = ((object)usbEx.Code).GetType().ToString().Replace('+', '.');
+            // The code's enum type is nested, which ToString marks with '+'; it becomes '.' to
+            // match the key format.
+            string typeName = usbEx.Code.GetType().ToString().Replace('+', '.');
 
             if (typeName.Contains("."))
             {

@@ -390,7 +390,7 @@ namespace TelneVia.LtdcX3Dashboard.Views.Windows
         {
             IconButton btn = sender as IconButton;
 
-            if (btn != null && (btn.Tag as string) is string tag && int.TryParse(tag, out var id))
+            if (btn != null && btn.Tag is string tag && int.TryParse(tag, out var id))
                 cbos[id - 1].SelectedItem = null;
         }
         #endregion

@@ -143,7 +143,7 @@ namespace TelviTia.Shepherd.Logging
 
             if (LogToConsole)
             {
-                if ((int)level < 4)
+                if (level < LogLevel.Warning)
                 {
                     Console.ForegroundColor = ConsoleColor.Red;
                 }
