@@ -43,10 +43,10 @@ namespace TelneVia.LtdcX3Dashboard.ViewModels
         #region Constructor
 
         public ConfigRegisterWindowViewModel(
-            IDeviceService picoProgService,
+            IDeviceService deviceService,
             IAssemblyInfoService assemblyInfoService,
             IHelpService helpService)
-            : base(picoProgService, assemblyInfoService, helpService)
+            : base(deviceService, assemblyInfoService, helpService)
         {
             OnDeviceChanged(this, EventArgs.Empty);
         }

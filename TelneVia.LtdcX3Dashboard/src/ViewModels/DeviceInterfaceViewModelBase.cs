@@ -162,12 +162,12 @@ namespace TelneVia.LtdcX3Dashboard.ViewModels
         #region Constructor
 
         public DeviceInterfaceViewModelBase(
-            IDeviceService picoProgService,
+            IDeviceService deviceService,
             IAssemblyInfoService assemblyInfoService,
             IHelpService helpService)
             : base(assemblyInfoService, helpService)
         {
-            DeviceService = picoProgService;
+            DeviceService = deviceService;
 
             // Must be registered before any background thread modifies Devices, or WPF throws on
             // cross-thread collection changes.

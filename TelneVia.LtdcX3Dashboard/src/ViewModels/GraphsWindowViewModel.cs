@@ -120,8 +120,8 @@ namespace TelneVia.LtdcX3Dashboard.ViewModels
         /// The constructor subscribes to buffer changes; Dispose must run to unsubscribe, or the
         /// cache service keeps this view model alive.
         /// </summary>
-        public GraphsWindowViewModel(IDeviceService picoProgService, IAssemblyInfoService assemblyInfoService,
-            IHelpService helpService, IDataCacheService dataCacheService) : base(picoProgService, assemblyInfoService,
+        public GraphsWindowViewModel(IDeviceService deviceService, IAssemblyInfoService assemblyInfoService,
+            IHelpService helpService, IDataCacheService dataCacheService) : base(deviceService, assemblyInfoService,
                 helpService)
         {
             DataCacheService = dataCacheService;

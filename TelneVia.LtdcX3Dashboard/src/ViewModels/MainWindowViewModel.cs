@@ -110,7 +110,7 @@ namespace TelneVia.LtdcX3Dashboard.ViewModels
         #region ViewModel - Constructor
 
         public MainWindowViewModel(
-            IDeviceService picoProgService,
+            IDeviceService deviceService,
             IAssemblyInfoService assemblyInfoService,
             IHelpService helpService,
             IFileSystemService fileSystemService,
@@ -118,7 +118,7 @@ namespace TelneVia.LtdcX3Dashboard.ViewModels
             ISessionService sessionService,
             IDialogService dialogService,
             INotificationService notificationService)
-            : base(picoProgService, assemblyInfoService, helpService)
+            : base(deviceService, assemblyInfoService, helpService)
         {
             FileSystemService = fileSystemService;
             DataCacheService = dataCacheService;

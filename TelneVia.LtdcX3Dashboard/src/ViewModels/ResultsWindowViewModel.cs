@@ -25,12 +25,12 @@ namespace TelneVia.LtdcX3Dashboard.ViewModels
         }
 
         public ResultsWindowViewModel(
-            IDeviceService picoProgService,
+            IDeviceService deviceService,
             IAssemblyInfoService assemblyInfoService,
             IHelpService helpService,
             INotificationService notificationService,
             IDialogService dialogService)
-            : base(picoProgService, assemblyInfoService, helpService)
+            : base(deviceService, assemblyInfoService, helpService)
         {
             DialogService = dialogService;
             NotificationService = notificationService;
