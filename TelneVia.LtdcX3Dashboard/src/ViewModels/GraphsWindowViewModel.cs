@@ -178,13 +178,13 @@ namespace TelneVia.LtdcX3Dashboard.ViewModels
             // into it by position.
             PlotBufferTypes = new List<PlotBufferType>()
             {
-                new PlotBufferType() { Name = Localization.Strings.GraphsWindowBufferTypeHits, BufferType = HitsDataCacheBuffers },
-                new PlotBufferType() { Name = Localization.Strings.GraphsWindowBufferTypePulseWidth, BufferType = PulseWidthDataCacheBuffers }
+                new PlotBufferType() { Name = Localization.Strings.GraphsWindowBufferTypeHits, Buffers = HitsDataCacheBuffers },
+                new PlotBufferType() { Name = Localization.Strings.GraphsWindowBufferTypePulseWidth, Buffers = PulseWidthDataCacheBuffers }
             };
 
             // Starts the first graph on hit counts and the second on pulse widths.
-            PlotBuffers1 = PlotBufferTypes.ElementAt(0).BufferType;
-            PlotBuffers2 = PlotBufferTypes.ElementAt(1).BufferType;
+            PlotBuffers1 = PlotBufferTypes.ElementAt(0).Buffers;
+            PlotBuffers2 = PlotBufferTypes.ElementAt(1).Buffers;
         }
 
         /// <summary>

@@ -7,6 +7,6 @@ namespace TelneVia.LtdcX3Dashboard.ViewModels
     public class PlotBufferType
     {
         public string Name { get; set; }
-        public ICollection<SeriesBuffer<double>> BufferType { get; set; }
+        public ICollection<SeriesBuffer<double>> Buffers { get; set; }
     }
 }

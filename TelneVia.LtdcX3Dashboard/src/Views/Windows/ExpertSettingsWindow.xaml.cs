@@ -39,10 +39,10 @@ namespace TelneVia.LtdcX3Dashboard.Views.Windows
             // The password is hashed as UTF-8 bytes, so the digest depends on that encoding.
             byte[] bytes = Encoding.UTF8.GetBytes(pwdBox.Password);
 
-            using (System.Security.Cryptography.SHA512 sHA512 =
+            using (System.Security.Cryptography.SHA512 sha512 =
                 System.Security.Cryptography.SHA512.Create())
             {
-                var hash = sHA512.ComputeHash(bytes);
+                var hash = sha512.ComputeHash(bytes);
 
                 // Gives 128 lowercase hex digits without separators, the form the stored digest
                 // uses.

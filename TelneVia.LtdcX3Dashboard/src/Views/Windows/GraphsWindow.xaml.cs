@@ -106,8 +106,8 @@ namespace TelneVia.LtdcX3Dashboard.Views.Windows
                 // least two buffer types exist, so the combo boxes stay empty otherwise.
                 if (ViewModel.PlotBufferTypes != null && ViewModel.PlotBufferTypes.Count >= 2)
                 {
-                    ViewModel.PlotBuffers1 = ViewModel.PlotBufferTypes[0].BufferType;
-                    ViewModel.PlotBuffers2 = ViewModel.PlotBufferTypes[1].BufferType;
+                    ViewModel.PlotBuffers1 = ViewModel.PlotBufferTypes[0].Buffers;
+                    ViewModel.PlotBuffers2 = ViewModel.PlotBufferTypes[1].Buffers;
 
                     // The first slot of a plot is preselected only when that plot's buffer list
                     // reaches the size checked here: 4 for the upper plot and 10 for the lower.
@@ -329,9 +329,9 @@ namespace TelneVia.LtdcX3Dashboard.Views.Windows
         /// </summary>
         private void Plot_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            ComboBox pnl = sender as ComboBox;
+            ComboBox comboBox = sender as ComboBox;
 
-            if (pnl != null && int.TryParse(pnl.Tag as string, out var id))
+            if (comboBox != null && int.TryParse(comboBox.Tag as string, out var id))
             {
                 // The previous signal is removed only when a real buffer was deselected. Clearing
                 // to null from DelSignalPlot or DeviceChanged lands here too and removes the
@@ -373,13 +373,13 @@ namespace TelneVia.LtdcX3Dashboard.Views.Windows
         /// </summary>
         private void Plot_CheckedChanged(object sender, RoutedEventArgs e)
         {
-            var pnl = sender as CheckBox;
+            var checkBox = sender as CheckBox;
 
             // The checkbox Tag is bound to the slot's signal, so a slot without a signal is
             // ignored.
-            if (pnl != null && pnl.Tag is ScottPlot.PlottableSignal plot)
+            if (checkBox != null && checkBox.Tag is ScottPlot.PlottableSignal signal)
             {
-                plot.visible = pnl.IsChecked == true;
+                signal.visible = checkBox.IsChecked == true;
 
                 plot1.Render(true, false, false, false);
                 plot2.Render(true, false, false, false);

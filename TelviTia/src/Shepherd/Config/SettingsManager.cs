@@ -151,21 +151,21 @@ namespace TelviTia.Shepherd.Config
                 string lower_prop_name = prop_name.ToLower();
                 // "ScreenAppWidth" becomes "screen_app_width". The plain lowercase
                 // "screenappwidth" is tried first.
-                string cool_prop = String.Concat(prop_name.Select((x, i) => i > 0 && Char.IsUpper(x) ? "_" + x.ToString() : x.ToString())).ToLower();
+                string underscored_prop_name = String.Concat(prop_name.Select((x, i) => i > 0 && Char.IsUpper(x) ? "_" + x.ToString() : x.ToString())).ToLower();
 
                 string key = null;
 
                 /* possible values are:
                  * lower_prop_name == key
-                 * cool_prop == key
+                 * underscored_prop_name == key
                  */
                 if (_map.ContainsKey(lower_prop_name))
                     key = lower_prop_name;
-                else if (_map.ContainsKey(cool_prop))
-                    key = cool_prop;
+                else if (_map.ContainsKey(underscored_prop_name))
+                    key = underscored_prop_name;
 
                 if (key == null)
-                    Log.Warning("Settings: Could not find property in settings.txt: " + prop_name + ", looked for: \"" + lower_prop_name + "\" and \"" + cool_prop + "\", is this intended?");
+                    Log.Warning("Settings: Could not find property in settings.txt: " + prop_name + ", looked for: \"" + lower_prop_name + "\" and \"" + underscored_prop_name + "\", is this intended?");
                 else
                 {
                     try

@@ -104,8 +104,8 @@ namespace TelviTia.Shepherd.Logging
             // The text line uses local time, while listeners get a UTC millisecond timestamp.
             string timeString = DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss");
             string levelString = Enum.GetName(typeof(LogLevel), level);
-            DateTime date1 = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-            var timestamp = (long)(DateTime.UtcNow - date1).TotalMilliseconds;
+            DateTime epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+            var timestamp = (long)(DateTime.UtcNow - epoch).TotalMilliseconds;
             string fullLog = "[" + levelString + "] " + timeString + ": " + message;
 
             if (LogToFile)
